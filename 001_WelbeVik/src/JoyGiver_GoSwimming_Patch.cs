@@ -1,0 +1,102 @@
+/*
+ * Changes the swimming joy giver so pawns can enter water from pool wall cells. The prefix first
+ * requires the Odyssey check to pass. It gives control back to the original method when a basic
+ * need is near or no pool wall exists. Otherwise it looks for the first water cell beside a pool
+ * wall that has a swim path and builds the swim job from that path. If none is found, the original
+ * method runs unchanged.
+ */
+using System.Collections.Generic;
+using System.Linq;
+using HarmonyLib;
+using RimWorld;
+using Verse;
+using Verse.AI;
+
+namespace WelbeVik
+{
+    [HarmonyPatch(typeof(JoyGiver_GoSwimming), "TryGiveJob")]
+    public static class JoyGiver_GoSwimming_Patch
+    {
+        public static bool Prefix(JoyGiver_GoSwimming __instance, Pawn pawn, ref Job __result)
+        {
+            if (!ModLister.CheckOdyssey("Swimming"))
+            {
+                __result = null;
+                // A null result with false means no swim job at all, and the original method is
+                // skipped.
+                return false;
+            }
+
+            if (pawn.WillSoonHaveBasicNeed(0.05f))
+            {
+                return true;
+            }
+
+            var list = FindPoolWallCells(pawn);
+            if (!list.Any())
+            {
+                return true;
+            }
+
+            if (TryFindPoolWallSwimJob(pawn, list, __instance, out var job))
+            {
+                __result = job;
+                return false;
+            }
+
+            return true;
+        }
+
+        private static List<IntVec3> FindPoolWallCells(Pawn p)
+        {
+            var list = new List<IntVec3>();
+            // Scans every map cell on each call, so the cost grows with map size.
+            foreach (var intVec in p.Map.AllCells)
+            {
+                var terrain = intVec.GetTerrain(p.Map);
+                if (terrain == GM_DefOf.GM_PoolWall)
+                {
+                    list.Add(intVec);
+                }
+            }
+
+            return list;
+        }
+
+        private static bool TryFindPoolWallSwimJob(Pawn p, List<IntVec3> wallCells, JoyGiver giver, out Job job)
+        {
+            job = null;
+            var terrainGrid = p.Map.terrainGrid;
+            foreach (var wallCell in wallCells)
+            {
+                for (var i = 0; i < 4; i++)
+                {
+                    var intVec = wallCell + GenAdj.CardinalDirections[i];
+                    // Wall cells are tried in map order and their sides in GenAdj order; the first
+                    // side that is non-toxic, safe, standable, unfogged water with a swim path
+                    // wins.
+                    if (intVec.InBounds(p.Map) && terrainGrid.TerrainAt(intVec).IsWater &&
+                        intVec.GetTerrain(p.Map).toxicBuildupFactor == 0f &&
+                        !PawnUtility.KnownDangerAt(intVec, p.Map, p) && intVec.Standable(p.Map) &&
+                        !intVec.Fogged(p.Map) && SwimPathFinder.TryFindSwimPath(p, intVec, out var list))
+                    {
+                        // The job targets the first path cell and queues the rest in targetQueueA,
+                        // at walking pace.
+                        var job2 = JobMaker.MakeJob(giver.def.jobDef, list[0]);
+                        job2.targetQueueA = new List<LocalTargetInfo>();
+                        for (var j = 1; j < list.Count; j++)
+                        {
+                            job2.targetQueueA.Add(list[j]);
+                        }
+
+                        job2.locomotionUrgency = LocomotionUrgency.Walk;
+                        job = job2;
+                        return true;
+                    }
+                }
+            }
+
+            return false;
+        }
+    }
+}
