@@ -1,7 +1,8 @@
 /*
  * Changes the swimming joy giver so pawns can enter water from pool wall cells. The prefix first
- * requires the Odyssey check to pass. It gives control back to the original method when a basic
- * need is near or no pool wall exists. Otherwise it looks for the first water cell beside a pool
+ * requires the Odyssey check to pass. A Hospitality guest near a pool marker then gets the
+ * pay-and-swim job for the marker's room, or no job when it cannot afford the fee. Otherwise it
+ * gives control back to the original method when a basic need is near or no pool wall exists. Otherwise it looks for the first water cell beside a pool
  * wall that has a swim path and builds the swim job from that path. If none is found, the original
  * method runs unchanged.
  */
@@ -24,6 +25,15 @@ namespace WelbeVik
                 __result = null;
                 // A null result with false means no swim job at all, and the original method is
                 // skipped.
+                return false;
+            }
+
+            var marker = pawn.Map.listerThings.AllThings.OfType<Building_PoolMarker>()
+                .MinBy(m => m.Position.DistanceToSquared(pawn.Position));
+            if (marker != null &&
+                HospitalityUtility.TryGetPoolGuestJob(pawn, marker.GetRoom(RegionType.Set_All), out var guestJob, out _))
+            {
+                __result = guestJob;
                 return false;
             }
 

@@ -45,7 +45,7 @@ public class ThingDef : Def
 	public GraphicData graphicData;
 }
 
-public class GraphicData { public string texPath; public Type graphicClass; }
+public class GraphicData { public string texPath, graphicClass; }
 
 public class TerrainDef : Def
 {
