@@ -83,6 +83,8 @@ public class HostTests
 		Assert.Contains("<rentalFee>15</rentalFee>", o);
 		Assert.Contains("<rentalFee>0</rentalFee>", o);
 		Assert.Contains("<rentalFee>30</rentalFee>", o[o.LastIndexOf("GM_PoolMarker")..]);
+		o = Run("map 4 3\nthing GM_PoolMarker 1 1\nthing GM_PoolMarker 2 1\ngizmo up 1 1 2 1\nshow");
+		Assert.Contains("GM_PoolMarker (2, 1) x1  <rentalFee>15</rentalFee>", o);
 	}
 
 	const string Pool = "map 8 6\nthing Wall 0 0\nthing Wall 1 0\nthing Wall 2 0\nthing Wall 3 0\nthing Wall 4 0\nthing Wall 0 1\nthing Wall 0 2\nthing Wall 0 3\nthing Wall 4 1\nthing Wall 4 2\nthing Wall 4 3\n"

@@ -42,7 +42,7 @@ namespace WelbeVik
                 yield return c;
             }
 
-            yield return new Gizmo_PoolMarker(new Building_PoolMarker[] { this });
+            yield return new Gizmo_PoolMarker(Find.Selector.SelectedObjects.OfType<Building_PoolMarker>().ToArray());
         }
 
         public void ReceivePayment(Pawn pawn, IntVec3 dropPos)

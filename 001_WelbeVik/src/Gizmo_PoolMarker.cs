@@ -38,7 +38,7 @@ namespace WelbeVik
 
         public override bool GroupsWith(Gizmo other)
         {
-            // Any two fee gizmos count as one group, whatever markers they hold.
+            // Any two fee gizmos count as one group; each holds every selected marker.
             return other is Gizmo_PoolMarker;
         }
 

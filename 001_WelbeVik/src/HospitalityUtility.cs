@@ -99,9 +99,9 @@ public static class HospitalityUtility
             pawn.CanReserveAndReach(c, PathEndMode.OnCell, Danger.None)).ToList();
         if (!validCells.Any()) return false;
         var targetCell = validCells.RandomElement();
-        if (SwimPathFinder.TryFindSwimPath(pawn, targetCell, out var list))
+        if (SwimPathFinder.TryFindSwimPath(pawn, targetCell, out _))
         {
-            job = JobMaker.MakeJob(GM_DefOf.GM_PayAndSwim, marker, list[0]);
+            job = JobMaker.MakeJob(GM_DefOf.GM_PayAndSwim, marker, targetCell);
             return true;
         }
 

@@ -15,7 +15,7 @@ public class JobDriver_PayAndSwim : JobDriver
 
     public override bool TryMakePreToilReservations(bool errorOnFailed)
     {
-        return pawn.Reserve(job.targetA, job, errorOnFailed: true);
+        return pawn.Reserve(job.targetA, job, errorOnFailed: errorOnFailed);
     }
 
     public override IEnumerable<Toil> MakeNewToils()

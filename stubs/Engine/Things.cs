@@ -219,6 +219,17 @@ public abstract class Gizmo
 	public abstract GizmoResult GizmoOnGUI(Vector2 topLeft, float maxWidth, GizmoRenderParms parms);
 }
 
+/// <summary>The things the user has selected; the host sets them.</summary>
+public class Selector
+{
+	public List<object> SelectedObjects { get; } = [];
+}
+
+public static class Find
+{
+	public static Selector Selector { get; } = new();
+}
+
 public enum GizmoState { Clear, Interacted }
 
 public record struct GizmoResult(GizmoState State);

@@ -178,7 +178,15 @@ public static class Program
 				break;
 			case "gizmo":
 				Widgets.clickedTexture = "UI/Commands/ButtonNumber" + CultureInfo.InvariantCulture.TextInfo.ToTitleCase(w[1]);
-				foreach (var g in ThingAt(w, 2).GetGizmos()) g.GizmoOnGUI(default, 200f, default);
+				Find.Selector.SelectedObjects.Clear();
+				for (var k = 2; k < w.Length; k += 2) Find.Selector.SelectedObjects.Add(ThingAt(w, k));
+				// Like the game's gizmo grid: of gizmos that group together only the first is drawn.
+				var drawn = new List<Gizmo>();
+				foreach (var g in Find.Selector.SelectedObjects.Cast<Thing>().SelectMany(t => t.GetGizmos()).Where(g => !drawn.Any(d => d.GroupsWith(g))))
+				{
+					drawn.Add(g);
+					g.GizmoOnGUI(default, 200f, default);
+				}
 				Widgets.clickedTexture = null;
 				break;
 			case "flick":
