@@ -42,8 +42,7 @@ namespace WelbeVik
 
         public void DrillWorkDone(Pawn driller, int delta)
         {
-            var statValue = driller.GetStatValue(StatDefOf.DeepDrillingSpeed) * delta;
-            portionProgress += statValue;
+            portionProgress += driller.GetStatValue(StatDefOf.DeepDrillingSpeed) * delta;
             // Work beyond the threshold is discarded, and progress resets even when no target was
             // found.
             if (portionProgress > WorkPerPortionBase)
@@ -56,8 +55,7 @@ namespace WelbeVik
         private void TrySpreadWater()
         {
             var map = parent.Map;
-            var intVec = parent.Position;
-            var validTargets = GetValidTargets(map, intVec);
+            var validTargets = GetValidTargets(map, parent.Position);
             if (validTargets.Count > 0)
             {
                 // Only the first target in radial order changes per portion, so the ground spreads
@@ -113,24 +111,24 @@ namespace WelbeVik
 
         public static List<IntVec3> GetValidTargets(Map map, IntVec3 center)
         {
-            var array = new List<IntVec3>();
-            foreach (var intVec in GenRadial.RadialCellsAround(center, Radius, true))
+            var targets = new List<IntVec3>();
+            foreach (var cell in GenRadial.RadialCellsAround(center, Radius, true))
             {
                 // A cell qualifies if it has no building on it (the drill's own cell excepted),
                 // has natural terrain, has base terrain that is not yet hot spring, and has a hot
                 // spring cardinal neighbour.
-                if (intVec.InBounds(map) && (intVec.GetEdifice(map) == null || !(center != intVec)) &&
-                    intVec.GetTerrain(map).natural &&
-                    map.terrainGrid.BaseTerrainAt(intVec) != TerrainDefOf.HotSpring)
+                if (cell.InBounds(map) && (cell.GetEdifice(map) == null || cell == center) &&
+                    cell.GetTerrain(map).natural &&
+                    map.terrainGrid.BaseTerrainAt(cell) != TerrainDefOf.HotSpring)
                 {
-                    if (IsAdjacentToHotSpring(map, intVec))
+                    if (IsAdjacentToHotSpring(map, cell))
                     {
-                        array.Add(intVec);
+                        targets.Add(cell);
                     }
                 }
             }
 
-            return array;
+            return targets;
         }
 
         /// <summary>
