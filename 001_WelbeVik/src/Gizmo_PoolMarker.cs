@@ -48,27 +48,27 @@ namespace WelbeVik
             // holds the buttons.
             var rect = new Rect(topLeft.x, topLeft.y, GetWidth(maxWidth), 75f);
             Widgets.DrawWindowBackground(rect);
-            var rect2 = rect.LeftPartPixels(175f).ContractedBy(5f);
-            GUI.BeginGroup(rect2);
-            var num = 0f;
+            var textRect = rect.LeftPartPixels(175f).ContractedBy(5f);
+            GUI.BeginGroup(textRect);
+            var curY = 0f;
             Text.Font = GameFont.Small;
             Text.Anchor = TextAnchor.UpperLeft;
-            var taggedString = "GM_PoolMarkerEntryFee".Translate();
-            var vector = Text.CalcSize(taggedString);
-            var rect3 = new Rect(0f, num, rect2.width, vector.y);
-            num += vector.y;
-            Widgets.Label(rect3, taggedString);
+            var title = "GM_PoolMarkerEntryFee".Translate();
+            var titleSize = Text.CalcSize(title);
+            var titleRect = new Rect(0f, curY, textRect.width, titleSize.y);
+            curY += titleSize.y;
+            Widgets.Label(titleRect, title);
             Text.Font = GameFont.Small;
             Text.Anchor = TextAnchor.MiddleLeft;
-            var rect4 = new Rect(0f, num, rect2.width, 20f);
-            LabelRow(ref rect4, "GM_PoolMarkerFee".Translate(), feeString);
+            var feeRowRect = new Rect(0f, curY, textRect.width, 20f);
+            LabelRow(ref feeRowRect, "GM_PoolMarkerFee".Translate(), feeString);
             Text.Anchor = TextAnchor.UpperLeft;
             Text.Font = GameFont.Tiny;
             GUI.EndGroup();
             // The button column is (75 - 10) / 2.25 ≈ 28.9 pixels wide, about 18.9 after the
             // 5-pixel inset, and DrawButtons stacks three squares of that size in it.
-            var rect5 = rect.RightPartPixels((rect.height - 10f) / 2.25f).ContractedBy(5f);
-            DrawButtons(rect5);
+            var buttonsRect = rect.RightPartPixels((rect.height - 10f) / 2.25f).ContractedBy(5f);
+            DrawButtons(buttonsRect);
             // Clicks inside the panel are absorbed so they do not reach the map beneath.
             GenUI.AbsorbClicksInRect(rect);
             return new GizmoResult(GizmoState.Interacted);
@@ -78,14 +78,14 @@ namespace WelbeVik
         {
             // Min and max over the selection: equal fees show one value, otherwise a range such as
             // 10 - 30.
-            var num = selection.Min(m => m.RentalFee);
-            var num2 = selection.Max(m => m.RentalFee);
-            if (num == num2)
+            var min = selection.Min(m => m.RentalFee);
+            var max = selection.Max(m => m.RentalFee);
+            if (min == max)
             {
-                return num.ToStringMoney("F0");
+                return min.ToStringMoney("F0");
             }
 
-            return num.ToStringMoney("F0") + " - " + num2.ToStringMoney("F0");
+            return min.ToStringMoney("F0") + " - " + max.ToStringMoney("F0");
         }
 
         private void DrawButtons(Rect rect)
@@ -93,10 +93,10 @@ namespace WelbeVik
             var width = rect.width;
             // The middle square is centred vertically on the column, with the up square directly
             // above it and the down square directly below.
-            var rect2 = new Rect(rect.x, rect.center.y - width / 2f, width, width);
-            var rect3 = new Rect(rect.x, rect2.y - width, width, width);
-            var rect4 = new Rect(rect.x, rect2.yMax, width, width);
-            if (Widgets.ButtonImage(rect2, ContentFinder<Texture2D>.Get("UI/Commands/ButtonNumberAuto", true),
+            var autoRect = new Rect(rect.x, rect.center.y - width / 2f, width, width);
+            var upRect = new Rect(rect.x, autoRect.y - width, width, width);
+            var downRect = new Rect(rect.x, autoRect.yMax, width, width);
+            if (Widgets.ButtonImage(autoRect, ContentFinder<Texture2D>.Get("UI/Commands/ButtonNumberAuto", true),
                     ButtonColor))
             {
                 // The middle button sets every selected marker to 30; the up and down buttons add
@@ -104,13 +104,13 @@ namespace WelbeVik
                 SetAllRentalFees(30);
             }
 
-            if (Widgets.ButtonImage(rect3, ContentFinder<Texture2D>.Get("UI/Commands/ButtonNumberUp", true),
+            if (Widgets.ButtonImage(upRect, ContentFinder<Texture2D>.Get("UI/Commands/ButtonNumberUp", true),
                     ButtonColor))
             {
                 AdjustRentalFee(5);
             }
 
-            if (Widgets.ButtonImage(rect4, ContentFinder<Texture2D>.Get("UI/Commands/ButtonNumberDown", true),
+            if (Widgets.ButtonImage(downRect, ContentFinder<Texture2D>.Get("UI/Commands/ButtonNumberDown", true),
                     ButtonColor))
             {
                 AdjustRentalFee(-5);
@@ -136,13 +136,13 @@ namespace WelbeVik
         private static void LabelRow(ref Rect inRect, string title, string label)
         {
             Text.Font = GameFont.Tiny;
-            var vector = Text.CalcSize(title);
-            var vector2 = Text.CalcSize(label);
-            var rect = new Rect(inRect.x, inRect.y, vector.x, vector.y);
+            var titleSize = Text.CalcSize(title);
+            var labelSize = Text.CalcSize(label);
+            var titleRect = new Rect(inRect.x, inRect.y, titleSize.x, titleSize.y);
             // Values start 110 pixels from the row's left edge so they line up in a column.
-            var rect2 = new Rect(inRect.x + 110f, inRect.y, vector2.x, vector2.y);
-            Widgets.Label(rect, title);
-            Widgets.Label(rect2, label);
+            var labelRect = new Rect(inRect.x + 110f, inRect.y, labelSize.x, labelSize.y);
+            Widgets.Label(titleRect, title);
+            Widgets.Label(labelRect, label);
             Text.Font = GameFont.Tiny;
             // Moves the row down by its own height, 20 pixels here, ready for a next row.
             inRect.y += inRect.height;
