@@ -28,19 +28,19 @@ public class JobDriver_PayAndSwim : JobDriver
             // Payment comes before the path search, so if no swim path is found the fee stays paid
             // and nothing is queued.
             Marker.ReceivePayment(pawn, Marker.Position);
-            if (SwimPathFinder.TryFindSwimPath(pawn, TargetB.Cell, out var list))
+            if (SwimPathFinder.TryFindSwimPath(pawn, TargetB.Cell, out var path))
             {
                 // Built like the joy giver's job: the first path cell is the target and the rest
                 // go in targetQueueA.
-                var job = JobMaker.MakeJob(JobDefOf.GoSwimming, list[0]);
-                job.targetQueueA = new List<LocalTargetInfo>();
-                for (var i = 1; i < list.Count; i++)
+                var swimJob = JobMaker.MakeJob(JobDefOf.GoSwimming, path[0]);
+                swimJob.targetQueueA = new List<LocalTargetInfo>();
+                for (var i = 1; i < path.Count; i++)
                 {
-                    job.targetQueueA.Add(list[i]);
+                    swimJob.targetQueueA.Add(path[i]);
                 }
 
-                job.locomotionUrgency = LocomotionUrgency.Walk;
-                pawn.jobs.jobQueue.EnqueueLast(job);
+                swimJob.locomotionUrgency = LocomotionUrgency.Walk;
+                pawn.jobs.jobQueue.EnqueueLast(swimJob);
             }
         };
         yield return toil;

@@ -42,13 +42,13 @@ namespace WelbeVik
                 return true;
             }
 
-            var list = FindPoolWallCells(pawn);
-            if (!list.Any())
+            var wallCells = FindPoolWallCells(pawn);
+            if (!wallCells.Any())
             {
                 return true;
             }
 
-            if (TryFindPoolWallSwimJob(pawn, list, __instance, out var job))
+            if (TryFindPoolWallSwimJob(pawn, wallCells, __instance, out var job))
             {
                 __result = job;
                 return false;
@@ -61,12 +61,12 @@ namespace WelbeVik
         {
             var list = new List<IntVec3>();
             // Scans every map cell on each call, so the cost grows with map size.
-            foreach (var intVec in p.Map.AllCells)
+            foreach (var cell in p.Map.AllCells)
             {
-                var terrain = intVec.GetTerrain(p.Map);
+                var terrain = cell.GetTerrain(p.Map);
                 if (terrain == GM_DefOf.GM_PoolWall)
                 {
-                    list.Add(intVec);
+                    list.Add(cell);
                 }
             }
 
@@ -81,26 +81,25 @@ namespace WelbeVik
             {
                 for (var i = 0; i < 4; i++)
                 {
-                    var intVec = wallCell + GenAdj.CardinalDirections[i];
+                    var cell = wallCell + GenAdj.CardinalDirections[i];
                     // Wall cells are tried in map order and their sides in GenAdj order; the first
                     // side that is non-toxic, safe, standable, unfogged water with a swim path
                     // wins.
-                    if (intVec.InBounds(p.Map) && terrainGrid.TerrainAt(intVec).IsWater &&
-                        intVec.GetTerrain(p.Map).toxicBuildupFactor == 0f &&
-                        !PawnUtility.KnownDangerAt(intVec, p.Map, p) && intVec.Standable(p.Map) &&
-                        !intVec.Fogged(p.Map) && SwimPathFinder.TryFindSwimPath(p, intVec, out var list))
+                    if (cell.InBounds(p.Map) && terrainGrid.TerrainAt(cell).IsWater &&
+                        cell.GetTerrain(p.Map).toxicBuildupFactor == 0f &&
+                        !PawnUtility.KnownDangerAt(cell, p.Map, p) && cell.Standable(p.Map) &&
+                        !cell.Fogged(p.Map) && SwimPathFinder.TryFindSwimPath(p, cell, out var path))
                     {
                         // The job targets the first path cell and queues the rest in targetQueueA,
                         // at walking pace.
-                        var job2 = JobMaker.MakeJob(giver.def.jobDef, list[0]);
-                        job2.targetQueueA = new List<LocalTargetInfo>();
-                        for (var j = 1; j < list.Count; j++)
+                        job = JobMaker.MakeJob(giver.def.jobDef, path[0]);
+                        job.targetQueueA = new List<LocalTargetInfo>();
+                        for (var j = 1; j < path.Count; j++)
                         {
-                            job2.targetQueueA.Add(list[j]);
+                            job.targetQueueA.Add(path[j]);
                         }
 
-                        job2.locomotionUrgency = LocomotionUrgency.Walk;
-                        job = job2;
+                        job.locomotionUrgency = LocomotionUrgency.Walk;
                         return true;
                     }
                 }
