@@ -11,7 +11,7 @@ using Verse.AI;
 
 namespace GoSwimmingTestPatch
 {
-    [HarmonyPatch(typeof(RimWorld.JobDriver_GoSwimming))]
+    [HarmonyPatch(typeof(JobDriver_GoSwimming))]
     [HarmonyPatch("CheckForSwimmingPose")]
     public class JobDriver_GoSwimming_HotSpringPatch {
         public static void Postfix(JobDriver_GoSwimming __instance)
